@@ -1,0 +1,10 @@
+namespace PersistentObject.Common.Sorts
+{
+    public abstract class OrderBy
+    {
+        protected OrderBy()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PersistentObject.Common.Sorts
+{
+    public class OrderByExpression : OrderBy
+    {
+        public OrderByExpression()
+        {
+        }
+    }
+}
