@@ -9,6 +9,8 @@ namespace PersistentObject.StudentTest
     [TestClass]
     public class SchemaTest
     {
+        SchemaHelper SchemaHelper = new SchemaHelper();
+
         [TestMethod]
         public void CreateTableInfo()
         {

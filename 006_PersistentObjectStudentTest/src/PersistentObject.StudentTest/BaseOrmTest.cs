@@ -24,7 +24,7 @@ namespace PersistentObject.StudentTest
 			Connection = new POConnection(cs, Dialect);
 		}
 
-		static string IMAGE_PATH = @"D:\logo.png";
+		static string IMAGE_PATH = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logo.png");
 
         #region general function
 
@@ -57,7 +57,7 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadPagingWithCriteria()
 		{
-			var c = new BinaryCriteria("Id", 3, BinaryComparison.Greater);
+			var c = new BinaryCriteria("Id", 3, BinaryComparison.GreaterThan);
 			var o = new OrderBy[]{new OrderByProperty("Id")};
 			var s = Connection.Load<Student>(c, o, 5,1);
 			Assert.AreEqual(s.Count() > 0, true);
@@ -120,21 +120,21 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByNotEqual()
 		{
-			BaseCriteria c = new BinaryCriteria ("FirstName", "Bill", BinaryComparison.NotEquals);
+			BaseCriteria c = new BinaryCriteria ("FirstName", "Bill", BinaryComparison.NotEqual);
 			var s = Connection.Load<Student> (c, null);
 			Assert.AreEqual(s.First() != null, true);
 
-			BaseCriteria c1 = new BinaryCriteria ("LastName", "Geller", BinaryComparison.NotEquals);
+			BaseCriteria c1 = new BinaryCriteria ("LastName", "Geller", BinaryComparison.NotEqual);
 			var s1 = Connection.Load<Student> (c1, null);
 			Assert.AreEqual(s1.Count() > 0, true);
 
 
-			BaseCriteria tc = new BinaryCriteria ("Tutor.FirstName", "David", BinaryComparison.NotEquals);
+			BaseCriteria tc = new BinaryCriteria ("Tutor.FirstName", "David", BinaryComparison.NotEqual);
 			var ts = Connection.Load<Teacher> (tc, null);
 			Assert.AreEqual(ts.Count() > 0, true);
 
 
-			BaseCriteria tc2 = new BinaryCriteria ("Tutor.Gender.Name", "Male", BinaryComparison.NotEquals);
+			BaseCriteria tc2 = new BinaryCriteria ("Tutor.Gender.Name", "Male", BinaryComparison.NotEqual);
 			var ts2 = Connection.Load<Teacher> (tc2, null);
 			Assert.AreEqual(ts2.Count() > 0, true);
 
@@ -144,11 +144,11 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByGreaterThan()
 		{
-			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.Greater);
+			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.GreaterThan);
 			var s = Connection.Load<Student> (b);
 			Assert.AreEqual(s.Count() > 0, true);
 
-			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.Greater);
+			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.GreaterThan);
 			var s1 = Connection.Load<Student> (b1);
 			Assert.AreEqual(s1.Count() > 0, true);
 
@@ -157,11 +157,11 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByGreaterThanOrEqual()
 		{
-			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.GreaterOrEquals);
+			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.GreaterThanOrEqual);
 			var s = Connection.Load<Student> (b);
 			Assert.AreEqual(s.Count() > 0, true);
 
-			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.GreaterOrEquals);
+			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.GreaterThanOrEqual);
 			var s1 = Connection.Load<Student> (b1);
 			Assert.AreEqual(s1.Count() > 0, true);
 
@@ -170,11 +170,11 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByLessThan()
 		{
-			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.Smaller);
+			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.LessThan);
 			var s = Connection.Load<Student> (b);
 			Assert.AreEqual(s.Count() > 0, true);
 
-			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.Smaller);
+			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.LessThan);
 			var s1 = Connection.Load<Student> (b1);
 			Assert.AreEqual(s1.Count() > 0, true);
 
@@ -183,11 +183,11 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByLessThanOrEqual()
 		{
-			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.SmallerOrEquals);
+			BaseCriteria b = new BinaryCriteria ("Birthday", new DateTime(1991, 1, 1), BinaryComparison.LessThanOrEqual);
 			var s = Connection.Load<Student> (b);
 			Assert.AreEqual(s.Count() > 0, true);
 
-			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.SmallerOrEquals);
+			BaseCriteria b1 = new BinaryCriteria ("Id", 10, BinaryComparison.LessThanOrEqual);
 			var s1 = Connection.Load<Student> (b1);
 			Assert.AreEqual(s1.Count() > 0, true);
 
@@ -196,7 +196,7 @@ namespace PersistentObject.StudentTest
 		[TestMethod]
 		public void LoadWithBinaryCriteriaByBeginWith()
 		{
-			BaseCriteria b = new BinaryCriteria ("FirstName", "R", BinaryComparison.StartWith);
+			BaseCriteria b = new BinaryCriteria ("FirstName", "R", BinaryComparison.BeginWith);
 			var s = Connection.Load<Student> (b);
 			Assert.AreEqual(s.Count() > 0, true);
 		}

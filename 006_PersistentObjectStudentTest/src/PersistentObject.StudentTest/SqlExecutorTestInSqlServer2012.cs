@@ -55,7 +55,7 @@ from [ClassA] [ClassA0]
 left join [ClassB] [ClassB0] on [ClassB0].[Id] = [ClassA0].ClassBId
 left join [ClassB] [ClassB1] on [ClassB1].[Id] = [ClassA0].ClassBId2
 ";
-            var classAs = Executor.Load<ClassA>(sql);
+            var classAs = Executor.Load<ClassA>(sql, null);
             Assert.AreEqual(classAs.Count() > 0, true);
             var aa = classAs.First();
             Assert.AreEqual(aa.BOOL, true);
@@ -96,7 +96,7 @@ left join ClassB ClassB3 on ClassB3.Id = ClassB1.ClassBId
 left join ClassB ClassB4 on ClassB4.Id = ClassB2.ClassBId
 left join ClassB ClassB5 on ClassB5.Id = ClassB3.ClassBId
 ";
-            var classAs = Executor.Load<ClassA>(sql);
+            var classAs = Executor.Load<ClassA>(sql, null);
             Assert.AreEqual(classAs.Count() > 0, true);
             var aa = classAs.First();
             Assert.AreEqual(aa.BOOL, true);

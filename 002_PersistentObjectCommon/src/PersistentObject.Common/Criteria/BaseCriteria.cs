@@ -12,5 +12,11 @@ namespace PersistentObject.Common.Criteria
         }
 
         #endregion Constructors
+
+        /// <summary>
+        /// Gets a value indicating whether the criteria holds no condition.
+        /// </summary>
+        /// <value><c>true</c> if empty; otherwise, <c>false</c>.</value>
+        public virtual bool IsEmpty { get { return false; } }
     }
 }

@@ -15,8 +15,8 @@ namespace PersistentObject.Oracle11GR2 {
     #endregion
     public override string GetCriteriaClause(BinaryCriteria criteria) {
       switch (criteria.Comparison) {
-        case BinaryComparison.Contains:
-        case BinaryComparison.NotContains: {
+        case BinaryComparison.Like:
+        case BinaryComparison.NotLike: {
             return string.Format(
               "({0} {1} {2})",
               this.GetOperandClause(criteria.Left),
@@ -24,7 +24,7 @@ namespace PersistentObject.Oracle11GR2 {
               "'%' || " + this.GetOperandClause(criteria.Right) + " || '%'"
             );
           }
-        case BinaryComparison.StartsWith: {
+        case BinaryComparison.BeginWith: {
             return string.Format(
               "({0} {1} {2})",
               this.GetOperandClause(criteria.Left),
@@ -32,7 +32,7 @@ namespace PersistentObject.Oracle11GR2 {
               this.GetOperandClause(criteria.Right) + " || '%'"
             );
           }
-        case BinaryComparison.EndsWith: {
+        case BinaryComparison.EndWith: {
             return string.Format(
               "({0} {1} {2})",
               this.GetOperandClause(criteria.Left),

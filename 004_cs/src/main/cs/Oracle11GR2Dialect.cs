@@ -3,7 +3,6 @@ using PersistentObject.Common;
 using PersistentObject.Common.Schema;
 using PersistentObject.Common.Criteria;
 using PersistentObject.Common.Sorts;
-using PersistentObject.Common.Loadings;
 using System.Data.OracleClient;
 
 namespace PersistentObject.Oracle11GR2 {

@@ -4,7 +4,6 @@ using System.Text;
 using PersistentObject.Common;
 using PersistentObject.Common.Schema;
 using PersistentObject.Common.Criteria;
-using PersistentObject.Common.Loadings;
 using PersistentObject.Common.Sorts;
 
 namespace PersistentObject.Oracle11GR2 {
