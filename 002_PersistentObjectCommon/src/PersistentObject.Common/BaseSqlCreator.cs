@@ -183,7 +183,7 @@ namespace PersistentObject.Common
 
             if (criteria != null)
             {
-                BaseCriteriaCreator criteriaCreator = new BaseCriteriaCreator(this.MainTable, this.Dialect);
+                BaseCriteriaCreator criteriaCreator = this.Dialect.GetCriteriaCreator(this.MainTable);
                 string criteriaClause = criteriaCreator.GetCriteriaClause(criteria);
                 sql.Append("where ").AppendLine();
                 sql.Append(criteriaClause).AppendLine();
@@ -207,7 +207,7 @@ namespace PersistentObject.Common
             sql.Append(fromClauseLines).AppendLine();
             if (criteria != null)
             {
-                BaseCriteriaCreator criteriaCreator = new BaseCriteriaCreator(this.MainTable, this.Dialect);
+                BaseCriteriaCreator criteriaCreator = this.Dialect.GetCriteriaCreator(this.MainTable);
                 var criteriaClause = criteriaCreator.GetCriteriaClause(criteria);
                 sql.Append("where ").AppendLine();
                 sql.Append(criteriaClause).AppendLine();
@@ -545,7 +545,7 @@ namespace PersistentObject.Common
             string fromClauseLines = this.GetFromClauseLines();
             sql.Append(fromClauseLines);
 
-            BaseCriteriaCreator criteriaCreator = new BaseCriteriaCreator(this.MainTable, this.Dialect);
+            BaseCriteriaCreator criteriaCreator = this.Dialect.GetCriteriaCreator(this.MainTable);
             string criteriaClause = criteriaCreator.GetCriteriaClause(criteria);
             sql.Append("where ").AppendLine();
             sql.Append(criteriaClause).AppendLine();

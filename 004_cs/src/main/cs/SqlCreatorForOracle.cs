@@ -40,7 +40,7 @@ namespace PersistentObject.Oracle11GR2 {
       builder.Append(fromClauseLines);
 
       if (criteria != null) {
-        BaseCriteriaCreator creator = new BaseCriteriaCreator(base.MainTable, base.Dialect);
+        BaseCriteriaCreator creator = base.Dialect.GetCriteriaCreator(base.MainTable);
         string whereClause = creator.GetCriteriaClause(criteria);
         builder.Append("where ").AppendLine();
         builder.Append(whereClause).AppendLine();
@@ -210,7 +210,7 @@ namespace PersistentObject.Oracle11GR2 {
       string fromClauseLines = this.GetFromClauseLines();
       builder.Append(fromClauseLines);
 
-      BaseCriteriaCreator creator = new BaseCriteriaCreator(base.MainTable, base.Dialect);
+      BaseCriteriaCreator creator = base.Dialect.GetCriteriaCreator(base.MainTable);
       string whereClause = creator.GetCriteriaClause(criteria);
       builder.Append("where ").AppendLine();
       builder.Append(whereClause).AppendLine();
