@@ -3,6 +3,10 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PersistentObject.Common.Criteria;
 using PersistentObject.Common;
 using PersistentObject.Common.Schema;
+using PersistentObject.Common.Attributes;
+using PersistentObject.Common.Exceptions;
+using PersistentObject.Common.Sorts;
+using PersistentObject.SqlServer2012;
 
 namespace PersistentObject.StudentTest
 {
@@ -122,5 +126,29 @@ namespace PersistentObject.StudentTest
             Assert.AreEqual(table6.KeyColumn.ColumnName == "Id", true);
             Assert.AreEqual(table6.ColumnList.Find(item => item.IsForeignKeyColumn && item.ForeignTable.TableName == "ClassD") != null, true);
         }
+
+        [TestMethod]
+        public void MappingAndLoadingErrors()
+        {
+            Assert.ThrowsException<LackOfKeyException>(() => SchemaHelper.CreateTableInfo<NoKey>());
+            Assert.ThrowsException<MultipleKeyException>(() => SchemaHelper.CreateTableInfo<TwoKeys>());
+            var orderBys = new OrderBy[] { new OrderByProperty("Nothing") };
+            Assert.ThrowsException<UnknownPropertyNameException>(() => new SqlServer2012Dialect().CreateLoadSql<Student>(null, orderBys));
+            Assert.ThrowsException<LackOfDialectException>(() => new POConnection("", null));
+        }
+    }
+
+    public class NoKey
+    {
+        public int Id { get; set; }
+    }
+
+    public class TwoKeys
+    {
+        [Key]
+        public int Id { get; set; }
+
+        [Key]
+        public int Other { get; set; }
     }
 }

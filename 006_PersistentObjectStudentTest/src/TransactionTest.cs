@@ -61,6 +61,18 @@ namespace PersistentObject.StudentTest
             var list = Connection.Load<Student>(crt);
             Assert.AreEqual(list.Count() == 0, true);
         }
+
+        [TestMethod]
+        public void RollbackTransaction()
+        {
+            BaseCriteria crt = new BinaryCriteria("FirstName", "Rollback");
+            Connection.BeginTransaction();
+            Connection.Save(new Student() { FirstName = "Rollback", LastName = "Test" });
+            Assert.AreEqual(Connection.Count<Student>(crt) == 1, true);
+
+            Connection.RollbackTransaction();
+            Assert.AreEqual(Connection.Count<Student>(crt) == 0, true);
+        }
     }
 
     [TestClass]

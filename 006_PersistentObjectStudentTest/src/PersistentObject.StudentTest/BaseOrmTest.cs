@@ -439,5 +439,35 @@ namespace PersistentObject.StudentTest
 		}
 
 		#endregion
+
+		#region fluent builders and sql executor
+
+		[TestMethod]
+		public void FluentBuilders()
+		{
+			var s = new Student{ FirstName = "Fluent", LastName = "Test" };
+			Connection.Save<Student>().Add(s).Save();
+			Assert.AreEqual(s.Id > 0, true);
+
+			BaseCriteria c = new BinaryCriteria("FirstName", "Fluent");
+			var page = Connection.Select<Student>().Where(c).OrderBy(new OrderByProperty("Id")).PageSize(5).PageIndex(0).Load();
+			Assert.AreEqual(page.Single().Id == s.Id, true);
+			Assert.AreEqual(Connection.Select<Student>().Where(c).Count() == 1, true);
+
+			Connection.Delete<Student>().AddCriteria(c).Delete();
+			Assert.AreEqual(Connection.Select<Student>().Where(c).Count() == 0, true);
+		}
+
+		[TestMethod]
+		public void LoadWithSqlExecutor()
+		{
+			var sql = "select s.Id as Student__0__Id, s.FirstName as Student__0__FirstName, s.Gender as Student__0__Gender, " +
+				"g.Id as Gender__0__Id, g.Name as Gender__0__Name from Student s left join Gender g on g.Id = s.Gender where s.Id = 9";
+			var s = new SqlExecutor(Connection).Load<Student>(sql, null).Single();
+			Assert.AreEqual(s.FirstName == "Ross", true);
+			Assert.AreEqual(s.Gender.Name == "Male", true);
+		}
+
+		#endregion
 	}
 }
