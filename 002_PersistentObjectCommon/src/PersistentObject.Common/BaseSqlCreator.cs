@@ -284,20 +284,21 @@ namespace PersistentObject.Common
         protected virtual IEnumerable<string> GetSingleSelectClauseLinesBySingleTable(Table table, bool hasExtraForeignTable)
         {
             List<string> result = new List<string>();
+            var loadColumnList = table.ColumnList.FindAll(item => item.Load);
 
             string keyColumnLine = this.GetSingleSelectClauseLine(table.KeyColumn);
-            bool hasSplit = (!hasExtraForeignTable) && (table.ColumnList.Count == 0);
+            bool hasSplit = (!hasExtraForeignTable) && (loadColumnList.Count == 0);
             if (!hasSplit)
             {
                 keyColumnLine += ",";
             }
             result.Add(keyColumnLine);
 
-            for (int i = 0; i < table.ColumnList.Count; i++)
+            for (int i = 0; i < loadColumnList.Count; i++)
             {
-                var column = table.ColumnList[i];
+                var column = loadColumnList[i];
                 string columnLine = this.GetSingleSelectClauseLine(column);
-                hasSplit = (!hasExtraForeignTable) && (i == table.ColumnList.Count - 1);
+                hasSplit = (!hasExtraForeignTable) && (i == loadColumnList.Count - 1);
                 if (!hasSplit)
                 {
                     columnLine += ",";
@@ -395,6 +396,7 @@ namespace PersistentObject.Common
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
             string idAlias = this.Dialect.NamingPattern.GetColumnAlias(this.MainTable.KeyColumn);
             string idAliaseInQuote = this.Dialect.NamingPattern.GetColumnAliasInQuote(this.MainTable.KeyColumn);
+            var saveColumnList = this.MainTable.ColumnList.FindAll(item => item.Save);
 
             StringBuilder sql = new StringBuilder();
 
@@ -407,15 +409,15 @@ namespace PersistentObject.Common
             {
                 string idColumnName = this.Dialect.NamingPattern.GetColumnNameInQuote(this.MainTable.KeyColumn);
                 sql.Append(string.Format("{0}", idColumnName));
-                if (this.MainTable.ColumnList.Count() > 0)
+                if (saveColumnList.Count() > 0)
                 {
                     sql.Append(",");
                 }
             }
 
-            for (int i = 0; i < this.MainTable.ColumnList.Count(); i++)
+            for (int i = 0; i < saveColumnList.Count(); i++)
             {
-                var column = this.MainTable.ColumnList[i];
+                var column = saveColumnList[i];
                 string columnName = this.Dialect.NamingPattern.GetColumnNameInQuote(column);
                 if (i != 0)
                 {
@@ -431,9 +433,9 @@ namespace PersistentObject.Common
                 sql.Append(idParameterName).Append(",");
             }
 
-            for (int i = 0; i < this.MainTable.ColumnList.Count(); i++)
+            for (int i = 0; i < saveColumnList.Count(); i++)
             {
-                var column = this.MainTable.ColumnList[i];
+                var column = saveColumnList[i];
                 string saveParameterName = this.Dialect.NamingPattern.GetSaveParameterName(column);
                 if (i != 0)
                 {
@@ -466,18 +468,19 @@ namespace PersistentObject.Common
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
             string idAlias = this.Dialect.NamingPattern.GetColumnAlias(this.MainTable.KeyColumn);
             string tableNameInQuote = this.Dialect.NamingPattern.GetTableNameInQuote(this.MainTable);
+            var saveColumnList = this.MainTable.ColumnList.FindAll(item => item.Save);
 
             StringBuilder sql = new StringBuilder();
 
             sql.Append(string.Format("update {0} set", tableNameInQuote)).AppendLine();
 
-            for (int i = 0; i < this.MainTable.ColumnList.Count(); i++)
+            for (int i = 0; i < saveColumnList.Count(); i++)
             {
                 if (i != 0)
                 {
                     sql.Append(",").AppendLine();
                 }
-                var column = this.MainTable.ColumnList[i];
+                var column = saveColumnList[i];
                 string saveParameterName = this.Dialect.NamingPattern.GetSaveParameterName(column);
                 string columnNameInQuote = this.Dialect.NamingPattern.GetColumnNameInQuote(column);
                 string updateSetColumn = string.Format("{0} = {1}", columnNameInQuote, saveParameterName);

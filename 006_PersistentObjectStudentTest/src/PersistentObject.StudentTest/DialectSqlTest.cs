@@ -1,11 +1,13 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PersistentObject.Common;
+using PersistentObject.Common.Attributes;
 using PersistentObject.Common.Criteria;
 using PersistentObject.Common.Sorts;
 using PersistentObject.Oracle11GR2;
 using PersistentObject.SqlServer2008R2;
 using PersistentObject.SqlServer2012;
 using PersistentObject.StudentTest.Entities;
+using System;
 
 namespace PersistentObject.StudentTest
 {
@@ -44,6 +46,24 @@ namespace PersistentObject.StudentTest
             AssertSqlServerSql(new SqlServer2012Dialect());
         }
 
+        [TestMethod]
+        public void DbAccessLeavesColumnsOut()
+        {
+            var sqlServer = new SqlServer2012Dialect();
+            StringAssert.StartsWith(OneLine(sqlServer.GetInsertSql<Product>()), "insert into [Product]([Title],[Price]) values(@Product__0__Title,@Product__0__Price); select");
+            StringAssert.StartsWith(OneLine(sqlServer.GetUpdateSql<Product>()), "update [Product] set [Title] = @Product__0__Title, [Price] = @Product__0__Price where");
+            StringAssert.Contains(OneLine(sqlServer.CreateLoadSql<Product>(null, null)), "select [Product__0].[Id] as [Product__0__Id], [Product__0].[Title] as [Product__0__Title], [Product__0].[Added] as [Product__0__Added] from");
+
+            var oracle = new Oracle11GR2Dialect();
+            StringAssert.StartsWith(OneLine(oracle.GetInsertSql<Product>()), "insert into \"Product\"(\"Title\",\"Price\") values(:Product__0__Title,:Product__0__Price) returning");
+            StringAssert.Contains(OneLine(oracle.GetUpdateSql<Product>()), "\"Id\" = \"Id\", \"Title\" = :Product__0__Title, \"Price\" = :Product__0__Price where");
+        }
+
+        private static string OneLine(string sql)
+        {
+            return sql.Replace(Environment.NewLine, " ");
+        }
+
         private static void AssertSqlServerSql(BaseDialect dialect)
         {
             var bill = new BinaryCriteria("FirstName", "Bill");
@@ -56,5 +76,20 @@ namespace PersistentObject.StudentTest
             StringAssert.Contains(insert, "values(@Student__0__FirstName,");
             StringAssert.Contains(insert, "select @Student__0__Id = cast(@@identity as int);");
         }
+    }
+
+    [Persist("Product")]
+    public class Product
+    {
+        [Key(true)]
+        public int Id { get; set; }
+
+        public string Title { get; set; }
+
+        [DbAccess(Save = false)]
+        public DateTime Added { get; set; }
+
+        [DbAccess(Load = false)]
+        public decimal Price { get; set; }
     }
 }
