@@ -149,6 +149,7 @@ namespace PersistentObject
             object keyValue = GetColumnValue(table.KeyColumn);
             if (keyValue == null)
                 return null;
+            keyValue = Dialect.DataPattern.FormatValue(table.KeyColumn, keyValue);
 
             //Check the key value is in dictionary.
             if (LoadedDict.ContainsKey(table.Type))
@@ -164,7 +165,6 @@ namespace PersistentObject
             }
             
             //Create the instance of the class type.
-            keyValue = Dialect.DataPattern.FormatValue(table.KeyColumn, keyValue);
             object newObject = Activator.CreateInstance(table.Type);
             table.KeyColumn.Property.SetValue(newObject, keyValue);
             LoadedDict[table.Type].Add(keyValue, newObject);

@@ -31,7 +31,7 @@ namespace PersistentObject.SqlServer2012
 
         public override IDbCommand CreateCommand(IDbTransaction transaction, string sql)
         {
-            var sqlConnection = transaction.Connection as SqlConnection;
+            var sqlConnection = transaction != null ? transaction.Connection as SqlConnection : null;
             var sqlTransaction = transaction as SqlTransaction;
 
             if (transaction == null)

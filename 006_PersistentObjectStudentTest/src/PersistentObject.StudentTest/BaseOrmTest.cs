@@ -82,6 +82,8 @@ namespace PersistentObject.StudentTest
 			Assert.AreEqual(c1 > 0, true);
 			int c2 = Connection.Count<Student>();
 			Assert.AreEqual(c2 > 0, true);
+			int c3 = Connection.Count<Student>(new BinaryCriteria("FirstName", (string)null));
+			Assert.AreEqual(c3 == 0, true);
 		}
 
         #endregion
@@ -279,6 +281,9 @@ namespace PersistentObject.StudentTest
 			BaseCriteria c1 = new InCriteria("FirstName", new string[]{"Mary", "Bill", "Ross"});
 			var s1 = Connection.Load<Student>(c1);
 			Assert.AreEqual(s1.Count() > 0, true);
+
+			var s2 = Connection.Load<Student>(new InCriteria("Id", new int[0]));
+			Assert.AreEqual(s2.Count() == 0, true);
 		}
 
 		[TestMethod]
@@ -358,6 +363,12 @@ namespace PersistentObject.StudentTest
 				new BinaryCriteria("StudentId", "300123009"));
 			var s = Connection.Load<Student>(c);
 			Assert.AreEqual(s.Count() > 0, true);
+
+			var built = new AndCriteria();
+			built.CriteriaList.Add(new BinaryCriteria("LastName", "Geller"));
+			built.CriteriaList.Add(new OrCriteria());
+			var s1 = Connection.Load<Student>(built);
+			Assert.AreEqual(s1.Count() > 0 && s1.All(item => item.LastName == "Geller"), true);
 		}
 
 		[TestMethod]
@@ -369,6 +380,12 @@ namespace PersistentObject.StudentTest
 				new BinaryCriteria("StudentId", "300123009"));
 			var s = Connection.Load<Student>(c);
 			Assert.AreEqual(s.Count() > 0, true);
+
+			var built = new OrCriteria();
+			built.CriteriaList.Add(new BinaryCriteria("LastName", "Geller"));
+			built.CriteriaList.Add(new AndCriteria());
+			var s1 = Connection.Load<Student>(built);
+			Assert.AreEqual(s1.Count() > 0 && s1.All(item => item.LastName == "Geller"), true);
 		}
 
         #endregion
@@ -390,6 +407,7 @@ namespace PersistentObject.StudentTest
 			Assert.AreEqual(ss.Count() > 0, true);
 			var nSave = ss.First();
 			Assert.AreEqual(nSave.Picture != null, true);
+			s.Picture.Dispose();
 		}
 
 		[TestMethod]
@@ -466,6 +484,11 @@ namespace PersistentObject.StudentTest
 			var s = new SqlExecutor(Connection).Load<Student>(sql, null).Single();
 			Assert.AreEqual(s.FirstName == "Ross", true);
 			Assert.AreEqual(s.Gender.Name == "Male", true);
+
+			var twice = "select cast(Id as signed) as Course__0__Id, Name as Course__0__Name from Course where Id = 1 " +
+				"union all select cast(Id as signed), Name from Course where Id = 1";
+			var courses = new SqlExecutor(Connection).Load<Course>(twice, null);
+			Assert.AreEqual(courses.Count() == 2 && courses.First() == courses.Last(), true);
 		}
 
 		#endregion

@@ -8,6 +8,10 @@ using PersistentObject.SqlServer2008R2;
 using PersistentObject.SqlServer2012;
 using PersistentObject.StudentTest.Entities;
 using System;
+using System.Collections.Concurrent;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace PersistentObject.StudentTest
 {
@@ -59,6 +63,14 @@ namespace PersistentObject.StudentTest
             StringAssert.Contains(OneLine(oracle.GetUpdateSql<Product>()), "\"Id\" = \"Id\", \"Title\" = :Product__0__Title, \"Price\" = :Product__0__Price where");
         }
 
+        [TestMethod]
+        public void ParameterNamesOnManyThreads()
+        {
+            var names = new ConcurrentBag<string>();
+            Parallel.For(0, 20000, i => names.Add(new OperandValue(i).ParameterName));
+            Assert.AreEqual(names.Distinct().Count() == 20000, true);
+        }
+
         private static string OneLine(string sql)
         {
             return sql.Replace(Environment.NewLine, " ");
@@ -74,7 +86,9 @@ namespace PersistentObject.StudentTest
 
             var insert = dialect.GetInsertSql<Student>();
             StringAssert.Contains(insert, "values(@Student__0__FirstName,");
-            StringAssert.Contains(insert, "select @Student__0__Id = cast(@@identity as int);");
+            StringAssert.Contains(insert, "select @Student__0__Id = cast(scope_identity() as int);");
+
+            Assert.AreEqual(dialect.CreateCommand((IDbTransaction)null, "select 1").CommandText == "select 1", true);
         }
     }
 

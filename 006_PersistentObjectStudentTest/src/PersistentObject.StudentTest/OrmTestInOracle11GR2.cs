@@ -2,6 +2,7 @@ using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using PersistentObject.Common;
 using PersistentObject.Common.Attributes;
+using PersistentObject.Common.Criteria;
 using PersistentObject.Oracle11GR2;
 
 namespace PersistentObject.StudentTest
@@ -27,7 +28,7 @@ namespace PersistentObject.StudentTest
             var tutor = new tutor() {Tutor = "Test"};
             Connection.Save(tutor);
 
-            var tutors = Connection.Load<tutor>();
+            var tutors = Connection.Load<tutor>(new BinaryCriteria("GUID", tutor.GUID));
             var tutor2 = tutors.First();
             Assert.AreEqual(tutor2.Tutor == "Test", true);
             Assert.AreEqual(string.IsNullOrEmpty(tutor2.GUID), false);

@@ -160,6 +160,7 @@ end
             };
             var aa1 = Executor.Save(sql, aa);
             Assert.AreEqual(aa1.Id > 0, true);
+            aa.IMAGE.Dispose();
         }
 
         [TestMethod]
@@ -203,6 +204,7 @@ end
             };
             var aa1 = Executor.Save(sql, aa);
             Assert.AreEqual(aa1.Id > 0, true);
+            aa.IMAGE.Dispose();
         }
 
         [TestMethod]
@@ -244,6 +246,7 @@ where Id = @ClassA__0__Id;
                 ClassBId = new ClassB() { Id = 1 }
             };
             var aa1 = Executor.Delete(sql, aa);
+            aa.IMAGE.Dispose();
         }
     }
 }

@@ -22,12 +22,12 @@ namespace PersistentObject.MySql
         }
 
         /// <summary>
-        /// The base ends the insert with T-SQL's "select @key = cast(@@identity as int);".
+        /// The base ends the insert with T-SQL's "select @key = cast(scope_identity() as int);".
         /// </summary>
         public override string CreateInsertSql()
         {
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
-            string tsql = string.Format("select {0} = cast(@@identity as int);", idParameterName);
+            string tsql = string.Format("select {0} = cast(scope_identity() as int);", idParameterName);
             return base.CreateInsertSql().Replace(tsql, "select last_insert_id();");
         }
 

@@ -21,6 +21,7 @@ namespace PersistentObject.Common.Criteria
         /// </summary>
         public AndCriteria()
         {
+            CriteriaList = new List<BaseCriteria>();
         }
 
         /// <summary>
@@ -113,5 +114,11 @@ namespace PersistentObject.Common.Criteria
             CriteriaList.AddRange(collection);
         }
         #endregion Constructors
+
+        /// <summary>
+        /// Gets a value indicating whether no criteria in the list holds a condition.
+        /// </summary>
+        /// <value><c>true</c> if empty; otherwise, <c>false</c>.</value>
+        public override bool IsEmpty { get { return CriteriaList.TrueForAll(item => item == null || item.IsEmpty); } }
     }
 }

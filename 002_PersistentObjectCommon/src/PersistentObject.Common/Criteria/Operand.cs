@@ -30,7 +30,11 @@ namespace PersistentObject.Common.Criteria
         public Operand()
         {
             string temp = Guid.NewGuid().ToString().Replace("-", "");
-            string guid = BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(temp)), 4, 8);
+            string guid;
+            lock (md5)
+            {
+                guid = BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(temp)), 4, 8);
+            }
             guid = guid.Replace("-", "");
             this.ParameterName = string.Format("P_{0}", guid);
         }

@@ -8,7 +8,7 @@ namespace PersistentObject.Common.Criteria
 
         public OrCriteria()
         {
-
+            CriteriaList = new List<BaseCriteria>();
         }
         public OrCriteria(BaseCriteria first)
         {
@@ -64,5 +64,7 @@ namespace PersistentObject.Common.Criteria
             CriteriaList = new List<BaseCriteria>();
             CriteriaList.AddRange(collection);
         }
+
+        public override bool IsEmpty { get { return CriteriaList.TrueForAll(item => item == null || item.IsEmpty); } }
     }
 }

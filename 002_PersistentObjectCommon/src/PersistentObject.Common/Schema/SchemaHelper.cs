@@ -102,6 +102,7 @@ namespace PersistentObject.Common.Schema
 
                 if (columnInfo.IsKeyColumn && info.KeyColumn != null)
                 {
+                    TableInfoDictionary.Remove(type);
                     throw new MultipleKeyException(string.Format("Multiple key columns found in class {0}.", info.Type.FullName));
                 }
 
@@ -116,6 +117,7 @@ namespace PersistentObject.Common.Schema
 
             if (info.KeyColumn == null )
             {
+                TableInfoDictionary.Remove(type);
                 throw new LackOfKeyException(string.Format("Lack of key column in class {0}.", info.Type.FullName));                    
             }
             return info;

@@ -273,7 +273,10 @@ namespace PersistentObject.Common
 
                     dp.ParameterName = this.NamingPattern.GetOperandValueParameterName(value);
                     dp.Value = value.Value;
-                    dp.DbType = DataPattern.GetDbType(value.Value.GetType());
+                    if (value.Value != null)
+                    {
+                        dp.DbType = DataPattern.GetDbType(value.Value.GetType());
+                    }
 
                     dp.Value = this.DataPattern.Validate(dp.Value);
 

@@ -106,11 +106,11 @@ namespace PersistentObject.Common
         }
 
         static Predicate<BaseCriteria> criteriaNotNull = a => a != null;
-        static Predicate<BaseCriteria> criteriaNotEmpty = a => a != null || a.IsEmpty;
+        static Predicate<BaseCriteria> criteriaNotEmpty = a => a != null && !a.IsEmpty;
 
         public virtual string GetCriteriaClause(AndCriteria criteria)
         {
-            var list = criteria.CriteriaList.FindAll(criteriaNotNull);
+            var list = criteria.CriteriaList.FindAll(criteriaNotEmpty);
 
             if (list.Count() == 0)
             {
@@ -139,7 +139,7 @@ namespace PersistentObject.Common
 
         public virtual string GetCriteriaClause(OrCriteria criteria)
         {
-            var list = criteria.CriteriaList.FindAll(criteriaNotNull);
+            var list = criteria.CriteriaList.FindAll(criteriaNotEmpty);
 
             if (list.Count() == 0)
             {
@@ -170,7 +170,7 @@ namespace PersistentObject.Common
         {
             if (criteria.Values.Count() == 0)
             {
-                return "1=1";
+                return "1=0";
             }
 
             StringBuilder sb = new StringBuilder();
