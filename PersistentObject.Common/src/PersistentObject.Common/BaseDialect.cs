@@ -221,8 +221,7 @@ namespace PersistentObject.Common
                     // and
                     foreach (var criteria0 in comcriteria.CriteriaList)
                     {
-                        var current0 = criteria0;
-                        queue.Enqueue(current0);
+                        queue.Enqueue(criteria0);
                     }
                 }
                 else if (current is OrCriteria)
@@ -231,8 +230,7 @@ namespace PersistentObject.Common
                     // or
                     foreach (var criteria0 in comcriteria.CriteriaList)
                     {
-                        var current0 = criteria0;
-                        queue.Enqueue(current0);
+                        queue.Enqueue(criteria0);
                     }
                 }
                 else if (current is NotCriteria)

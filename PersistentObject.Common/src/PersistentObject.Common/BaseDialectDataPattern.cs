@@ -38,8 +38,6 @@ namespace PersistentObject.Common
                             value is uint ? (uint)value == 1 :
                             value is ushort ? (ushort)value == 1 :
                             value is ulong ? (ulong)value == 1 :
-                            value is long ? (long)value == 1 :
-                            value is ulong ? (ulong)value == 1 :
                             value is decimal ? (decimal)value == 1 :
                             value is float ? (float)value == 1 : false
                            );
@@ -48,7 +46,7 @@ namespace PersistentObject.Common
 
                 if (t == typeof(int))
                 {
-                    return value == null ? (int)0 : Convert.ChangeType(value, t);
+                    return value == null ? 0 : Convert.ChangeType(value, t);
                 }
 
                 if (t == typeof(uint))
@@ -141,7 +139,7 @@ namespace PersistentObject.Common
                 return validated;
             }
 
-            return value == null ? (object)DBNull.Value : value;
+            return value == null ? DBNull.Value : value;
         }
     }
 }

@@ -226,8 +226,7 @@ namespace PersistentObject.Common
             var queue = new Queue<Column>();
             foreach (var item in this.MainTable.ColumnList.FindAll(item => item.IsForeignKeyColumn == true))
             {
-                Column column = item;
-                queue.Enqueue(column);
+                queue.Enqueue(item);
             }
             while (queue.Count() > 0)
             {
@@ -236,8 +235,7 @@ namespace PersistentObject.Common
                 var table = column.ForeignTable;
                 foreach (var item in table.ColumnList.FindAll(item => item.IsForeignKeyColumn == true))
                 {
-                    Column extraColumn = item;
-                    queue.Enqueue(extraColumn);
+                    queue.Enqueue(item);
                 }
             }
         }
@@ -251,10 +249,9 @@ namespace PersistentObject.Common
             StringBuilder clause = new StringBuilder();
 
             //main table.
-            var prop1List = this.GetSingleSelectClauseLinesBySingleTable(this.MainTable, this.ForeignColumnList.Count > 0);
-            foreach (var item in prop1List)
+            var mainTableLines = this.GetSingleSelectClauseLinesBySingleTable(this.MainTable, this.ForeignColumnList.Count > 0);
+            foreach (var line in mainTableLines)
             {
-                var line = item;
                 clause.Append(line).AppendLine();
             }
 
@@ -263,10 +260,9 @@ namespace PersistentObject.Common
             {
                 var column = this.ForeignColumnList[i];
                 var table = column.ForeignTable;
-                var prop2List = this.GetSingleSelectClauseLinesBySingleTable(table, i < this.ForeignColumnList.Count - 1);
-                foreach (var item in prop2List)
+                var foreignTableLines = this.GetSingleSelectClauseLinesBySingleTable(table, i < this.ForeignColumnList.Count - 1);
+                foreach (var line in foreignTableLines)
                 {
-                    var line = item;
                     clause.Append(line).AppendLine();
                 }
             }
@@ -340,7 +336,6 @@ namespace PersistentObject.Common
             for (int i = 0; i < this.ForeignColumnList.Count; i++)
             {
                 var column = this.ForeignColumnList[i];
-                var table = column.ForeignTable;
                 var nextLine = this.GetForeignFromClauseLine(column);
                 clause.Append(nextLine).AppendLine();
             }
@@ -357,9 +352,9 @@ namespace PersistentObject.Common
         {
             //xxx.table_name as aliase
             string tableName = this.Dialect.NamingPattern.GetTableNameInQuote(this.MainTable);
-            string tableAliase = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
+            string tableAlias = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
 
-            string result = string.Format("{0} {1}", tableName, tableAliase);
+            string result = string.Format("{0} {1}", tableName, tableAlias);
             return result;
         }
 
@@ -394,8 +389,6 @@ namespace PersistentObject.Common
         public virtual string CreateInsertSql()
         {
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
-            string idAlias = this.Dialect.NamingPattern.GetColumnAlias(this.MainTable.KeyColumn);
-            string idAliaseInQuote = this.Dialect.NamingPattern.GetColumnAliasInQuote(this.MainTable.KeyColumn);
             var saveColumnList = this.MainTable.ColumnList.FindAll(item => item.Save);
 
             StringBuilder sql = new StringBuilder();
@@ -470,7 +463,6 @@ namespace PersistentObject.Common
         public virtual string CreateUpdateSql()
         {
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
-            string idAlias = this.Dialect.NamingPattern.GetColumnAlias(this.MainTable.KeyColumn);
             string tableNameInQuote = this.Dialect.NamingPattern.GetTableNameInQuote(this.MainTable);
             var saveColumnList = this.MainTable.ColumnList.FindAll(item => item.Save);
 
@@ -497,7 +489,6 @@ namespace PersistentObject.Common
             sql.Append(string.Format("where {0} = {1};", keyColumnNameInQuote, idParameterName));
             sql.AppendLine();
 
-            string columnAliasInQuote = this.Dialect.NamingPattern.GetColumnAliasInQuote(this.MainTable.KeyColumn);
             sql.Append(string.Format("select {2} = {0} from {1} where {0} = {2};", keyColumnNameInQuote, tableNameInQuote, idParameterName));
 
             var result = sql.ToString();
@@ -543,10 +534,10 @@ namespace PersistentObject.Common
             }
 
             string tableNameInQuote = this.Dialect.NamingPattern.GetTableNameInQuote(this.MainTable);
-            string tableAliseInQuote = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
+            string tableAliasInQuote = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
 
             StringBuilder sql = new StringBuilder();
-            sql.Append(string.Format("delete {0}", tableAliseInQuote)).AppendLine();
+            sql.Append(string.Format("delete {0}", tableAliasInQuote)).AppendLine();
             sql.Append("from").AppendLine();
 
             string fromClauseLines = this.GetFromClauseLines();
@@ -569,11 +560,11 @@ namespace PersistentObject.Common
         {
             string idParameterName = this.Dialect.NamingPattern.GetSaveParameterName(this.MainTable.KeyColumn);
             string tableNameInQuote = this.Dialect.NamingPattern.GetTableNameInQuote(this.MainTable);
-            string tableAliseInQuote = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
+            string tableAliasInQuote = this.Dialect.NamingPattern.GetTableAliasInQuote(this.MainTable);
             string keyColumnNameInQuote = this.Dialect.NamingPattern.GetColumnNameWithTableAliasInQuote(this.MainTable.KeyColumn);
 
             StringBuilder sql = new StringBuilder();
-            sql.Append(string.Format("delete {0}", tableAliseInQuote)).AppendLine();
+            sql.Append(string.Format("delete {0}", tableAliasInQuote)).AppendLine();
             sql.Append("from").AppendLine();
             string fromClauseLines = this.GetFromClauseLines();
             sql.Append(fromClauseLines);

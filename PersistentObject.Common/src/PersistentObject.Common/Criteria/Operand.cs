@@ -6,11 +6,11 @@ namespace PersistentObject.Common.Criteria
 {
     public abstract class Operand
     {
-        #region Private Fileds
+        #region Private Fields
 
         private static MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
 
-        #endregion Private Fileds
+        #endregion Private Fields
 
         #region Public Properties
 

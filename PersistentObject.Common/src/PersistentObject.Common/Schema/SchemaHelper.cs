@@ -141,10 +141,10 @@ namespace PersistentObject.Common.Schema
             bool load  = dbAccessAttribute == null || dbAccessAttribute.Load;
 
             DataConvertor convertor = null;
-            ConvertorAttribute convetorAttribute = (ConvertorAttribute)Attribute.GetCustomAttribute(property, typeof(ConvertorAttribute));
-            if (convetorAttribute != null)
+            ConvertorAttribute convertorAttribute = (ConvertorAttribute)Attribute.GetCustomAttribute(property, typeof(ConvertorAttribute));
+            if (convertorAttribute != null)
             {
-                convertor = convetorAttribute.Convertor;
+                convertor = convertorAttribute.Convertor;
             }
 
             column = new ColumnInfo
@@ -327,9 +327,8 @@ namespace PersistentObject.Common.Schema
 
             private Table CreateTable(TableInfo info)
             {
-                Table table = null;
                 int tableSequence = GetTableSequence(info);
-                table = new Table(info,  tableSequence);
+                Table table = new Table(info,  tableSequence);
                 int columnSequence = GetColumnSequence(info.KeyColumn);
                 table.KeyColumn = new Column(table,  info.KeyColumn, columnSequence);
                 foreach (ColumnInfo columnInfo in info.ColumnList)
@@ -343,14 +342,13 @@ namespace PersistentObject.Common.Schema
 
             private Column CreateColumn(Table table, ColumnInfo info)
             {
-                int columnSeqence = GetColumnSequence(info);
-                Column column = new Column(table, info, columnSeqence);
+                int columnSequence = GetColumnSequence(info);
+                Column column = new Column(table, info, columnSequence);
                 return column;
             }
 
             private int GetTableSequence(TableInfo info)
             {
-                int sequence = 0;
                 if (!TableSequenceDict.ContainsKey(info.Type.FullName))
                 {
                     TableSequenceDict.Add(info.Type.FullName, 0);
@@ -360,13 +358,11 @@ namespace PersistentObject.Common.Schema
                     TableSequenceDict[info.Type.FullName] = TableSequenceDict[info.Type.FullName] + 1;
                 }
 
-                sequence = TableSequenceDict[info.Type.FullName];
-                return sequence;
+                return TableSequenceDict[info.Type.FullName];
             }
 
             private int GetColumnSequence(ColumnInfo info)
             {
-                int sequence = 0;
                 if (!ColumnSequenceDict.ContainsKey(info.Property.Name))
                 {
                     ColumnSequenceDict.Add(info.Property.Name, 0);
@@ -376,8 +372,7 @@ namespace PersistentObject.Common.Schema
                     ColumnSequenceDict[info.Property.Name] = ColumnSequenceDict[info.Property.Name] + 1;
                 }
 
-                sequence = ColumnSequenceDict[info.Property.Name];
-                return sequence;
+                return ColumnSequenceDict[info.Property.Name];
             }
 
             private int GetForeignDeep(Column column)

@@ -38,7 +38,6 @@ namespace PersistentObject.Common.Sorts
                 throw new UnknownPropertyNameException(string.Format("Unknown property name {0} for the type {1}", orderby.PropertyName, this.MainTable.TableName));
             }
 
-            var hashKey = Dialect.NamingPattern.GetColumnAlias(column);
             var type = Dialect.NamingPattern.GetOrderByTypeClause(orderby.Type);
 
             var columnName = string.Format(orderby.Decoration, Dialect.NamingPattern.GetColumnNameWithTableAliasInQuote(column));
