@@ -29,8 +29,8 @@ namespace PersistentObject
 
 
         /// <summary>
-        /// Different to SequenceDict, HashDict is a Dictionary for data.
-        /// DataReader will possess HashDict for each object created.
+        /// Different to SequenceDict, HashData is a Dictionary for data.
+        /// DataReader will possess HashData for each object created.
         /// </summary>
         private Dictionary<string, object> HashData = new Dictionary<string, object>();
 
@@ -101,7 +101,7 @@ namespace PersistentObject
                 //Get the data header.
                 string header = DataReader.GetName(i);
 
-                //Get the date value.
+                //Get the data value.
                 object valueObject = DataReader.GetValue(i);
 
                 //Put the header in SequenceDict.
@@ -213,9 +213,9 @@ namespace PersistentObject
             //If not, use simple hash key.
             string simpleKey = Dialect.NamingPattern.GetSimpleHashKey(column);
 
-            object columnValueObject1 = HashData.ContainsKey(fullKeyName) ? HashData[fullKeyName] : null;
-            object columnValueObject2 = HashData.ContainsKey(simpleKey) ? HashData[simpleKey] : null;
-            object columnValueObject = columnValueObject1 != null ? columnValueObject1 : columnValueObject2;
+            object fullKeyValue = HashData.ContainsKey(fullKeyName) ? HashData[fullKeyName] : null;
+            object simpleKeyValue = HashData.ContainsKey(simpleKey) ? HashData[simpleKey] : null;
+            object columnValueObject = fullKeyValue != null ? fullKeyValue : simpleKeyValue;
             //If null, put null.
             if (columnValueObject == DBNull.Value)
             {

@@ -247,7 +247,7 @@ namespace PersistentObject
         {
             SqlExecutor executor = new SqlExecutor(this);
 
-            //Create the sql for exsiting.
+            //Create the sql for existing.
             string isExistingSql = Dialect.GetIsExistingSql<T>();
 
             //Check the sql is existed?
@@ -278,7 +278,7 @@ namespace PersistentObject
         {
             foreach (var obj in objects)
             {
-                T newObject = Save(obj);
+                Save(obj);
             }
             return objects;
         }
@@ -325,7 +325,7 @@ namespace PersistentObject
         {
             foreach (var obj in objects)
             {
-                T newObject = Delete(obj);
+                Delete(obj);
             }
             return objects;
         }

@@ -59,7 +59,7 @@ namespace PersistentObject
 
         /// <summary>
         /// Create command with sql.
-        /// If Transcation is not null, prefer Transaction.
+        /// If Transaction is not null, prefer Transaction.
         /// </summary>
         /// <param name="sql">Sql statement.</param>
         /// <returns>IDbCommand</returns>
@@ -146,9 +146,9 @@ namespace PersistentObject
             {
                 //Create object loader to load the object.
                 ObjectLoader loader = new ObjectLoader(reader, Connection.Dialect, deep);
-                IEnumerable<T> objeects = loader.LoadObjects<T>();
+                IEnumerable<T> objects = loader.LoadObjects<T>();
 
-                return objeects;
+                return objects;
             }
         }
 
@@ -222,9 +222,7 @@ namespace PersistentObject
                 (result is ushort && (ushort)result >= 1) ||
                 (result is long && (long)result >= 1) ||
                 (result is ulong && (ulong)result >= 1) ||
-                (result is long && (long)result >= 1) ||
-                (result is ulong && (ulong)result >= 1) ||
-                (result is decimal && (decimal)result >= +1) ||
+                (result is decimal && (decimal)result >= 1) ||
                 (result is bool && (bool)result);
 
             return flag;
@@ -270,7 +268,7 @@ namespace PersistentObject
         {
             foreach (var obj in objects)
             {
-                T newObject = Save(sql, obj);
+                Save(sql, obj);
             }
             return objects;
         }
@@ -284,7 +282,7 @@ namespace PersistentObject
         /// <param name="parameters">Parameters for criteria.</param>
         public void Delete<T>(string sql, IEnumerable<IDataParameter> parameters)
         {
-            //Create table with the calss type at first.
+            //Create table with the class type at first.
             Table table = Dialect.SchemaHelper.CreateTable<T>();
 
             OpenConnection();
@@ -316,7 +314,7 @@ namespace PersistentObject
         /// <returns><see cref="T"/></returns>
         public T Delete<T>(string sql, T obj)
         {
-            //Create table with the calss type at first.
+            //Create table with the class type at first.
             Table table = Dialect.SchemaHelper.CreateTable<T>();
 
             OpenConnection();
