@@ -21,7 +21,7 @@ namespace PersistentObject.Oracle11GR2 {
     }
     #endregion
 
-    #region Implementation of ISqlCreator
+    #region Overrides of BaseSqlCreator
 
     public override string CreateCountSql(BaseCriteria criteria) {
       return base.CreateCountSql(criteria);
@@ -80,8 +80,6 @@ namespace PersistentObject.Oracle11GR2 {
     public override string CreateInsertSql() {
       //pre process key's alias and parameter name
       string keyParameterName = base.Dialect.NamingPattern.GetSaveParameterName(base.MainTable.KeyColumn);
-      string keyAlias = base.Dialect.NamingPattern.GetColumnAlias(base.MainTable.KeyColumn);
-      string keyAliasInQuote = base.Dialect.NamingPattern.GetColumnAliasInQuote(base.MainTable.KeyColumn);
       string keyNameInQuote = base.Dialect.NamingPattern.GetColumnNameInQuote(base.MainTable.KeyColumn);
       var saveColumnList = base.MainTable.ColumnList.FindAll(item => item.Save);
 
@@ -144,14 +142,13 @@ namespace PersistentObject.Oracle11GR2 {
       //pre process key's alias and parameter name
       string keyParameterName = base.Dialect.NamingPattern.GetSaveParameterName(base.MainTable.KeyColumn);
       string keyNameInQuote = base.Dialect.NamingPattern.GetColumnNameInQuote(base.MainTable.KeyColumn);
-      string keyAlias = base.Dialect.NamingPattern.GetColumnAlias(base.MainTable.KeyColumn);
       var saveColumnList = base.MainTable.ColumnList.FindAll(item => item.Save);
 
       StringBuilder builder = new StringBuilder();
       string tableName = base.Dialect.NamingPattern.GetTableNameInQuote(base.MainTable);
 
       builder.Append(string.Format("update {0} set ", tableName)).AppendLine();
-      //fill the PrivateKey
+      //fill the primary key
       builder.Append(string.Format("{0} = {0},", keyNameInQuote)).AppendLine();
 
       for (int i = 0; i < saveColumnList.Count(); i++) {

@@ -300,7 +300,7 @@ namespace PersistentObject.StudentTest
 
         #endregion
 
-        #region exists crteria
+        #region exists criteria
 
 		[TestMethod]
 		public void LoadWithExistsCriteria()
@@ -355,7 +355,7 @@ namespace PersistentObject.StudentTest
         #region and or criteria
 
 		[TestMethod]
-		public void LoadWithAddCriteria()
+		public void LoadWithAndCriteria()
 		{
 			BaseCriteria c = new AndCriteria(
 				new BinaryCriteria("LastName", "Geller"),
