@@ -105,7 +105,6 @@ namespace PersistentObject.Common
             return String.Format("({0} is null)", GetOperandClause(criteria.Property));
         }
 
-        static Predicate<BaseCriteria> criteriaNotNull = a => a != null;
         static Predicate<BaseCriteria> criteriaNotEmpty = a => a != null && !a.IsEmpty;
 
         public virtual string GetCriteriaClause(AndCriteria criteria)
